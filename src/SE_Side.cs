@@ -1,0 +1,7 @@
+/// <summary>
+/// A horizontal side, either left or right.
+/// </summary>
+public enum SE_Side {
+	left,
+	right
+}

@@ -1,0 +1,29 @@
+using System.Collections;
+using UnityEngine;
+
+public class SE_Utils : MonoBehaviour {
+    public static IEnumerator ShakeScreen (float duration, float magnitude) {
+        float elapsed = 0.0f;
+
+        Vector3 originalCamPos = Camera.main.transform.position;
+
+        while (elapsed < duration) {
+
+            elapsed += Time.deltaTime;
+
+            float percentComplete = elapsed / duration;
+            float damper = 1.0f - Mathf.Clamp (4.0f * percentComplete - 3.0f, 0.0f, 1.0f);
+
+            // map value to [-1, 1]
+            float x = Random.value * 2.0f - 1.0f;
+            float y = Random.value * 2.0f - 1.0f;
+            x *= magnitude * damper;
+
+            Camera.main.transform.position = new Vector3 (x, Camera.main.transform.position.y, originalCamPos.z);
+
+            yield return null;
+        }
+
+        Camera.main.transform.position = new Vector3 (originalCamPos.x, Camera.main.transform.position.y, originalCamPos.z);
+    }
+}
