@@ -600,9 +600,9 @@ public class PZ_HomeController :MonoBehaviour
 			int bestScore = PZ_DatasController.RetrieveIntValue(this.gamePathPrefix,"keyBestScoreLevel"+level,0);
 			
 			int starsZepp = 0;
-			int starsEliteZepp = PZ_PlayFabController.GetStarsZeep(level);
+			int[] starsEliteZepp = PZ_PlayFabController.GetStarsZeep(level);
 			
-			int starsEliteBubz = PZ_PlayFabController.GetStarsBubz(level);
+			int[] starsEliteBubz = PZ_PlayFabController.GetStarsBubz(level);
 			
 			this.gameController.StartGame(level,starsEliteZepp,starsZepp,starsEliteBubz,bestScore);
 		}

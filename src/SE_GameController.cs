@@ -68,7 +68,7 @@ public class SE_GameController : PZ_GameController
     [SerializeField]
     private SE_ScoreBonusAnimController _endBonusAnim = null;
 
-    private SE_LevelData _levelData = null;
+    private SE_LevelData _levelData;
 
     private bool _isStarted = false;
     private bool _isFinished = false;
