@@ -64,7 +64,8 @@ public class PZ_EndGamePopupController : MonoBehaviour
         gameObject.SetActive(false);
 
         int bestScore = PZ_DatasController.RetrieveIntValue(_gamePathPrefix, "keyBestScoreLevel" + _level);
-        _gameController.RestartGame(_level, PZ_PlayFabController.GetStarsZeep(_level), 0, PZ_PlayFabController.GetStarsBubz(_level), bestScore);
+        int gameBubz = Random.Range(PZ_PlayFabController.GetMinInGameBubz(_level), PZ_PlayFabController.GetMaxInGameBubz(_level) + 1);
+        _gameController.RestartGame(_level, PZ_PlayFabController.GetStarsZeep(_level), gameBubz, PZ_PlayFabController.GetStarsBubz(_level), bestScore);
     }
 
     public void ClickHome()

@@ -138,6 +138,7 @@ public class PZ_HomeController :MonoBehaviour
 		
 		int level = PZ_DatasController.RetrieveIntValue(this.gamePathPrefix,"keyLevel",1);
 		
+		this._lock = false;
 		if((PZ_DatasController.RetrieveIntValue(this.gamePathPrefix,"keyDisplayTutorial",1) == 1 || level == 1) )
 		{
 			this.TutorialButtonClicked();
@@ -599,7 +600,7 @@ public class PZ_HomeController :MonoBehaviour
 			
 			int bestScore = PZ_DatasController.RetrieveIntValue(this.gamePathPrefix,"keyBestScoreLevel"+level,0);
 			
-			int starsZepp = 0;
+			int starsZepp = Random.Range(PZ_PlayFabController.GetMinInGameBubz(level),PZ_PlayFabController.GetMaxInGameBubz(level)+1);
 			int[] starsEliteZepp = PZ_PlayFabController.GetStarsZeep(level);
 			
 			int[] starsEliteBubz = PZ_PlayFabController.GetStarsBubz(level);

@@ -186,22 +186,22 @@ public class PZ_PlayFabController : MonoBehaviour
 
     public static int[] GetStarsBubz(int level)
     {
-        return new int[3];
+        return starsBubz[level];
     }
     
     public static int[] GetStarsZeep(int level)
     {
-        return new int[3];
+        return starsZeep[level];
     }
 
     public static int GetMinInGameBubz(int level)
     {
-        return 0;
+        return minInGameBubz;
     }
 
     public static int GetMaxInGameBubz(int level)
     {
-        return 0;
+        return maxInGameBubz;
     }
 
 }

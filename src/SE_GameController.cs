@@ -139,7 +139,7 @@ public class SE_GameController : PZ_GameController
         string jsonString = splasdEscapeConfig.text;
 
         string configString = jsonString.Substring(jsonString.IndexOf("[") + 2, jsonString.LastIndexOf("]") - jsonString.IndexOf("[") - 2);
-        string[] configs = jsonString.Split(new string[] { ",\n" }, System.StringSplitOptions.None);
+        string[] configs = configString.Split(new string[] { ",\n" }, System.StringSplitOptions.None);
 
         _levelData = JsonUtility.FromJson<SE_LevelData>(configs[level]);
     }
@@ -358,6 +358,8 @@ public class SE_GameController : PZ_GameController
 
     public void PlayerAvoidObstacle()
     {
+        _hudController.AddScore(SE_Constants.SCORE_OBSTACLE_AVOIDANCE);
+        SE_SoundController.Instance.PlaySound(_soundAvoidance);
     }
 
     public void PlayerCollectBonus(Vector3 position)
