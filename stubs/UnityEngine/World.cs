@@ -51,8 +51,10 @@ namespace UnityEngine
             public Action action;
         }
 
+        // Unloads the scene: every object is destroyed (OnDisable, OnDestroy), time and input restart.
         internal static void Reset()
         {
+            foreach (Transform root in RootTransforms.ToArray()) DestroyNow(root.gameObject);
             RootTransforms.Clear();
             _coroutines = new List<Coroutine>();
             _timers = new List<Timer>();
