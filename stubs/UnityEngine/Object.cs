@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Object and the inspector attributes: names, null-when-destroyed,
-// Instantiate (deep clone with inner references re-pointed), Destroy at the end of the frame and the
-// Find calls over the live, active objects.
+// Instantiate (deep clone of the serialized fields, public or [SerializeField], with inner references
+// re-pointed), Destroy at the end of the frame and the Find calls over the live, active objects.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -129,8 +129,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.Name == "_children" || f.Name == "_parent") continue;
-                    f.SetValue(to, CopyValue(f.GetValue(from), map));
+                    if (f.IsPublic || f.IsDefined(typeof(SerializeField))) f.SetValue(to, CopyValue(f.GetValue(from), map));
                 }
             }
         }
