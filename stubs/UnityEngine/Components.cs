@@ -67,11 +67,6 @@ namespace UnityEngine
         {
             _integers[name] = value;
         }
-
-        public int GetInteger(string name)
-        {
-            return _integers.TryGetValue(name, out int value) ? value : 0;
-        }
     }
 
     public class Rigidbody2D : Component

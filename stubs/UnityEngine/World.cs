@@ -395,11 +395,6 @@ namespace UnityEngine
             get { return _timeScale / 60f; }
         }
 
-        public static float time
-        {
-            get { return (float)_time; }
-        }
-
         public static float timeScale
         {
             get { return _timeScale; }
