@@ -12,16 +12,16 @@ public class EndGamePopupTests
         GameObject holder = new GameObject("Holder");
         holder.SetActive(false);
         PZ_HomeController home = holder.AddComponent<PZ_HomeController>();
-        TestSupport.Set(home, "gamePathPrefix", Prefix);
+        SceneBuilder.Set(home, "gamePathPrefix", Prefix);
 
         GameObject go = new GameObject("EndPopup", typeof(RectTransform));
         go.SetActive(false);
         PZ_EndGamePopupController popup = go.AddComponent<PZ_EndGamePopupController>();
-        TestSupport.Set(popup, "_gamePathPrefix", Prefix);
-        TestSupport.Set(popup, "_homeController", home);
-        TestSupport.Set(popup, "_title", go.AddComponent<Text>());
-        TestSupport.Set(popup, "_score", go.AddComponent<Text>());
-        TestSupport.Set(popup, "_stars", new Image[0]);
+        SceneBuilder.Set(popup, "_gamePathPrefix", Prefix);
+        SceneBuilder.Set(popup, "_homeController", home);
+        SceneBuilder.Set(popup, "_title", go.AddComponent<Text>());
+        SceneBuilder.Set(popup, "_score", go.AddComponent<Text>());
+        SceneBuilder.Set(popup, "_stars", new Image[0]);
         return popup;
     }
 
