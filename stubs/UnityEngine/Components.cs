@@ -54,12 +54,10 @@ namespace UnityEngine
             {
                 if (e.trigger != name) continue;
                 string message = e.message;
-                MonoBehaviour owner = gameObject.GetComponent<MonoBehaviour>();
-                if (owner == null) continue;
-                World.Schedule(owner, e.time, () =>
+                World.Schedule(this, e.time, () =>
                 {
                     if (gameObject.activeInHierarchy) gameObject.SendMessage(message);
-                }, this);
+                });
             }
         }
 

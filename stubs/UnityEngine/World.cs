@@ -45,8 +45,7 @@ namespace UnityEngine
 
         class Timer
         {
-            public MonoBehaviour owner;
-            public Object target;
+            public Object owner;
             public double due;
             public Action action;
         }
@@ -162,9 +161,10 @@ namespace UnityEngine
             if (!_destroyQueue.Contains(obj)) _destroyQueue.Add(obj);
         }
 
-        internal static void Schedule(MonoBehaviour owner, float delay, Action action, Object target = null)
+        // A call after delay seconds of game time, dropped if its owner is destroyed by then.
+        internal static void Schedule(Object owner, float delay, Action action)
         {
-            _timers.Add(new Timer { owner = owner, target = target ?? owner, due = Time._time + delay, action = action });
+            _timers.Add(new Timer { owner = owner, due = Time._time + delay, action = action });
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -279,7 +279,7 @@ namespace UnityEngine
             {
                 if (Time._time < timer.due - 1e-6 || !_timers.Contains(timer)) continue;
                 _timers.Remove(timer);
-                if (!timer.owner._destroyed && !timer.target._destroyed) timer.action();
+                if (!timer.owner._destroyed) timer.action();
             }
 
             foreach (Coroutine co in _coroutines.ToArray())
