@@ -22,10 +22,6 @@ namespace GAFInternal.Data
         // Filled by the clip's setState when it caches states.
         public Vector3[] vertices;
 
-        public GAFObjectStateData()
-        {
-        }
-
         public GAFObjectStateData(uint id)
         {
             this.id = id;
@@ -38,10 +34,6 @@ namespace GAFInternal.Data
         public string name;
         public uint startFrame;
         public uint endFrame;
-
-        public GAFSequenceData()
-        {
-        }
 
         public GAFSequenceData(string name, uint startFrame, uint endFrame)
         {

@@ -37,17 +37,11 @@ namespace GAFInternal.Objects
             get { return this; }
         }
 
-        public GAFObjectData()
-        {
-            serializedProperties = new GAFObjectSerializedProperties();
-            initialVertices = new Vector3[0];
-        }
-
         public GAFObjectData(Vector2 offset, params Vector3[] initialVertices)
         {
             serializedProperties = new GAFObjectSerializedProperties();
             serializedProperties.offset = offset;
-            this.initialVertices = initialVertices ?? new Vector3[0];
+            this.initialVertices = initialVertices;
         }
     }
 }
