@@ -1,12 +1,14 @@
-// Stand-in for UnityEngine's services: Debug (to the console), Application, PlayerPrefs (in
-// memory), JsonUtility (on Newtonsoft.Json) and Resources, which loads the project's Resources
-// folder beside the running assembly as TextAsset, Sprite, AudioClip and Material.
+// Stand-in for UnityEngine's services: Debug (to the console), Application, PlayerPrefs (kept in
+// PlayerPrefs.json beside the running assembly: read on first use, written on each change),
+// JsonUtility (on Newtonsoft.Json) and Resources, which loads the project's Resources folder
+// beside the running assembly as TextAsset, Sprite, AudioClip and Material.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
@@ -68,31 +70,59 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        static readonly string _file = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json");
+        static Dictionary<string, object> _values;
+
+        static Dictionary<string, object> Values
+        {
+            get
+            {
+                if (_values == null)
+                {
+                    _values = new Dictionary<string, object>();
+                    if (File.Exists(_file))
+                    {
+                        foreach (KeyValuePair<string, JToken> pair in JObject.Parse(File.ReadAllText(_file)))
+                        {
+                            _values[pair.Key] = pair.Value.Type == JTokenType.Integer ? (object)(int)pair.Value : (string)pair.Value;
+                        }
+                    }
+                }
+                return _values;
+            }
+        }
+
+        static void Save()
+        {
+            File.WriteAllText(_file, JsonConvert.SerializeObject(Values, Formatting.Indented));
+        }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
-            return _values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
+            return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         }
 
         public static void SetInt(string key, int value)
         {
-            _values[key] = value;
+            Values[key] = value;
+            Save();
         }
 
         public static string GetString(string key, string defaultValue = "")
         {
-            return _values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+            return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         }
 
         public static void SetString(string key, string value)
         {
-            _values[key] = value;
+            Values[key] = value;
+            Save();
         }
 
         public static void DeleteAll()
         {
-            _values.Clear();
+            _values = new Dictionary<string, object>();
+            Save();
         }
     }
 
