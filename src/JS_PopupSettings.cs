@@ -163,6 +163,7 @@ public class JS_PopupSettings : JS_Popup
     private void ResetDatas()
     {
         PlayerPrefs.DeleteAll();
+        Quavebex.Localization.Synchronize();
 
         PZ_DatasController.SaveIntValue(_gamePathPrefix, "lastLevelPlayed", 0);
         PZ_DatasController.SaveIntValue(_gamePathPrefix, "keyLevel", 1);

@@ -394,12 +394,12 @@ public class PZ_HomeController :MonoBehaviour
 						reader.Read();
 						if(reader.IsStartElement("anchorMin"))
 						{
-							text.anchorMin = new Vector2(float.Parse(reader.GetAttribute("x")),float.Parse(reader.GetAttribute("y")));
+							text.anchorMin = new Vector2(float.Parse(reader.GetAttribute("x"), System.Globalization.CultureInfo.InvariantCulture),float.Parse(reader.GetAttribute("y"), System.Globalization.CultureInfo.InvariantCulture));
 						}
 						reader.Read();
 						if(reader.IsStartElement("anchorMax"))
 						{
-							text.anchorMax = new Vector2(float.Parse(reader.GetAttribute("x")),float.Parse(reader.GetAttribute("y")));
+							text.anchorMax = new Vector2(float.Parse(reader.GetAttribute("x"), System.Globalization.CultureInfo.InvariantCulture),float.Parse(reader.GetAttribute("y"), System.Globalization.CultureInfo.InvariantCulture));
 						}
 						textToDisplay.Add(text);
 						

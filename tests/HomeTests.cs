@@ -71,7 +71,17 @@ public class HomeTests
     [Fact]
     public void TutorialShowsLocalizedPagesWithTheirLabelsPagesWithRightAndLevelsGoesToTheWorlds()
     {
-        Launch();
+        // The labels' anchors are read the same on a machine that writes decimals with a comma.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+        try
+        {
+            Launch();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
 
         Assert.True(Shows(Page + "[1]/Image [tuto-01]"));
         Assert.True(Shows(Line(Page + "[1]/Description", "TAP THE SCREEN TO MAKE THE BUBBLE RISE.")));
@@ -332,6 +342,12 @@ public class HomeTests
         Run("wait 1");
         Assert.Equal(1, called);
         Assert.False(ShowsAny(Confirm));
+
+        // After the reset the language is chosen again: one is checked, and another can be chosen.
+        Run("click ButtonSettings");
+        Assert.Single(Commands.Show().FindAll(l => l.StartsWith(Settings) && l.EndsWith("/Check [check]")));
+        Run("click Polish");
+        Assert.True(Shows(Settings + "Polish/Check [check]"));
     }
 
     // ---------------------------------------------------------------- rules
