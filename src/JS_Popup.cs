@@ -33,16 +33,16 @@ public class JS_Popup : MonoBehaviour
         {
             popupsQueue = new LinkedList<JS_Popup>();
         }
-        popupsQueue.Clear();
 
         if (overlayQueue == null)
         {
             overlayQueue = new List<CanvasGroup>();
         }
-        overlayQueue.Clear();
 
-        if (overlays == null)
+        if (overlays == null || !overlays.Exists(o => o != null))
         {
+            popupsQueue.Clear();
+            overlayQueue.Clear();
             overlays = new List<CanvasGroup>();
             var overlayObjects = GameObject.FindGameObjectsWithTag("Overlay");
             foreach (var overlayObject in overlayObjects)
@@ -73,7 +73,6 @@ public class JS_Popup : MonoBehaviour
     protected virtual void OnDestroy()
     {
         popupsQueue.Remove(this);
-        overlays = null;
     }
 
     private void onShowKeyboard()
@@ -309,7 +308,7 @@ public class JS_Popup : MonoBehaviour
         yield return new WaitForEndOfFrame();
         do
         {
-            target.alpha = Mathf.Min(overlayMaxAlpha, target.alpha + Time.deltaTime * 3.0f);
+            target.alpha = Mathf.Min(overlayMaxAlpha, target.alpha + Time.unscaledDeltaTime * 3.0f);
             foreach (var o in overlayQueue)
             {
                 if (o != target)
@@ -364,7 +363,7 @@ public class JS_Popup : MonoBehaviour
             yield return new WaitForSecondsRealtime(0.04f);
             do
             {
-                target.alpha = Mathf.Min(overlayMaxAlpha, target.alpha - Time.deltaTime * 3.0f);
+                target.alpha = Mathf.Min(overlayMaxAlpha, target.alpha - Time.unscaledDeltaTime * 3.0f);
                 foreach (var o in overlayQueue)
                 {
                     if (o != target)

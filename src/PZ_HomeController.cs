@@ -113,6 +113,8 @@ public class PZ_HomeController :MonoBehaviour
 	
 	void OnEnable()
 	{
+		// UnlockButton stops when the home is hidden, so the lock is released here.
+		this._lock = false;
 		WorldsButtonClicked();
 		
 		// RESET worlds unlocked
@@ -192,6 +194,9 @@ public class PZ_HomeController :MonoBehaviour
 			PZ_WorldType type = PZ_WorldType.Lock;
 			if(w <= currentWorld)
 				type = PZ_WorldType.Unlock;
+			
+			if(w == this.gameNumWorlds && this.worldStarsToUnlock[w-1] < 0)
+				type = PZ_WorldType.ComingSoon;
 			
 			PZ_WorldData worldDatas = GetDatasForWorld(w);
 			
@@ -843,7 +848,7 @@ public class PZ_HomeController :MonoBehaviour
 	
 	void MoveWorldScroll()
 	{
-		float delta = 1f/(this._worldTotalScreen-1);
+		float delta = this._worldTotalScreen > 1 ? 1f/(this._worldTotalScreen-1) : 0f;
 		
 		this._worldScroll.horizontalNormalizedPosition = (this._worldCurrentScreen-1)*delta;
 		
@@ -852,7 +857,7 @@ public class PZ_HomeController :MonoBehaviour
 	
 	void MoveLevelScroll()
 	{
-		float delta = 1f/(this._levelTotalScreen-1);
+		float delta = this._levelTotalScreen > 1 ? 1f/(this._levelTotalScreen-1) : 0f;
 		
 		this._levelScroll.horizontalNormalizedPosition = (this._levelCurrentScreen-1)*delta;
 		
@@ -861,7 +866,7 @@ public class PZ_HomeController :MonoBehaviour
 	
 	void MoveTutorialScroll()
 	{
-		float delta = 1f/(this._tutorialTotalScreen-1);
+		float delta = this._tutorialTotalScreen > 1 ? 1f/(this._tutorialTotalScreen-1) : 0f;
 		
 		this._tutorialScroll.horizontalNormalizedPosition = (this._tutorialCurrentScreen-1)*delta;
 		

@@ -135,9 +135,9 @@ public class PZ_LevelController : MonoBehaviour
 
     private void UpdateTexts()
     {
-        // Unlocked buttons show a number, so only locked ones rewrite their text on a language
-        // change.
-        if(!_isUnlocked)
+        // Unlocked buttons show a number and UpdateTotalStars right-aligns a star count, so only
+        // locked ones with the centred locked word rewrite their text on a language change.
+        if(!_isUnlocked && this.bestScoreLabel.alignment == TextAnchor.MiddleCenter)
             this.bestScoreLabel.text = _isUnlocked ? _bestScore.ToString("n0") : Quavebex.Localization.GetText("games.ui.locked").ToUpper();
     }
 }

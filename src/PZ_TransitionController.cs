@@ -61,8 +61,9 @@ public class PZ_TransitionController : MonoBehaviour
         _middleCallback = middleCallback;
         _endCallback = endCallback;
 
-        // Alpha is set to zero before the object is shown, so the image starts clear.
-        _transitionImage.color = new Color(_transitionImage.color.r, _transitionImage.color.g, _transitionImage.color.b, _alpha);
+        // The image takes the given colour with alpha zero before the object is shown, so it starts clear.
+        Color rgb = color;
+        _transitionImage.color = new Color(rgb.r, rgb.g, rgb.b, _alpha);
 
         this.gameObject.SetActive(true);
     }

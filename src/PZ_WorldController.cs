@@ -206,6 +206,7 @@ public class PZ_WorldController : MonoBehaviour
         _animUnlocked.gameObject.SetActive( type == PZ_WorldType.Lock);
         _animUnlocked.setSequence("locked idle", true);
 
+        _isDisplayed = false;
         if (gameObject.activeSelf)
         {
             UpdateWorldText(_gamePrefix, _world, _type, _worldDatas);

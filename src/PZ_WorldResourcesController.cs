@@ -41,6 +41,12 @@ public class PZ_WorldResourcesController : MonoBehaviour {
         {
             tintSprite[0].Sprite.sharedMaterial.SetInt("_HueShift", sharedHueShift);
         }
+
+        // A UI image's material is the shared asset: each tinted image gets a copy of its own.
+        for (int i = 0; i < tintImage.Length; i++)
+        {
+            tintImage[i].Image.material = new Material(tintImage[i].Image.material);
+        }
 	}
 	
 	// Update is called once per frame

@@ -201,6 +201,7 @@ public class SE_PlayerController : MonoBehaviour {
 
     private void Collect () {
         if (!_isInjured) {
+            _isCollecting = true;
             _clip.setSequence (SE_PlayerAnim.bubulle_collect.ToString (), true);
         }
     }

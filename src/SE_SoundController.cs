@@ -64,6 +64,8 @@ public class SE_SoundController : PZ_SoundController {
 
                     _isFadingMusic = false;
                 }
+            } else {
+                _isFadingMusic = false;
             }
         }
     }
@@ -130,6 +132,7 @@ public class SE_SoundController : PZ_SoundController {
     public void PlaySoundLoop (AudioClip clip, float volume) {
         soundLoopSource.pitch = 1.0f;
         soundLoopSource.clip = clip;
+        soundLoopSource.volume = volume;
         soundLoopSource.Play ();
     }
 

@@ -19,7 +19,7 @@ public class SE_Utils : MonoBehaviour {
             float y = Random.value * 2.0f - 1.0f;
             x *= magnitude * damper;
 
-            Camera.main.transform.position = new Vector3 (x, Camera.main.transform.position.y, originalCamPos.z);
+            Camera.main.transform.position = new Vector3 (originalCamPos.x + x, Camera.main.transform.position.y, originalCamPos.z);
 
             yield return null;
         }

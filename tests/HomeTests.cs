@@ -3,6 +3,7 @@
 // and the rules they rest on.
 using System;
 using System.Globalization;
+using System.Reflection;
 using GAF.Core;
 using UnityEngine;
 using UnityEngine.UI;
@@ -266,6 +267,15 @@ public class HomeTests
         Run("wait 1");
         Assert.False(settings.gameObject.activeSelf);
         Assert.True(Shows(Line(Page + "[1]/Description", "TAP THE SCREEN TO MAKE THE BUBBLE RISE.")));
+
+        // While the game's time is paused, the overlay still fades in and out, and the popup closes.
+        Time.timeScale = 0f;
+        Run("click ButtonSettings");
+        Assert.Equal(0.85f, Find<CanvasGroup>("Overlay").alpha);
+        Run("click ButtonClose");
+        Run("wait 1");
+        Assert.True(settings.isHidden);
+        Assert.Null(Find<CanvasGroup>("Overlay"));
     }
 
     [Fact]
@@ -441,6 +451,58 @@ public class HomeTests
         });
         Assert.True(ShowsAny(Page + "[1]/Description"));
         Assert.False(ShowsAny(W));
+    }
+
+    [Fact]
+    public void APopupThatWakesLateKeepsTheWaitingPopupsAndOneDestroyedKeepsTheOverlays()
+    {
+        Returning();
+        JS_PopupSettings settings = JS_PopupSettings.singleton;
+
+        // The settings wait under the quit question; a popup that wakes then leaves them waiting.
+        JS_PopupConfirm.ShowPopupStatic(JS_PopupType.KillApp, null);
+        Run("wait 1");
+        JS_PopupSettings.ShowPopupStatic();
+        Run("wait 1");
+        Assert.True(settings.isHidden);
+        JS_Popup late = new GameObject("LatePopup").AddComponent<JS_Popup>();
+        Run("click ButtonCancel");
+        Run("wait 1");
+        Assert.False(settings.isHidden);
+
+        // A popup destroyed while the overlays are hidden, then another that wakes: the next popup
+        // still gets its overlay.
+        Run("click ButtonClose");
+        UnityEngine.Object.Destroy(late.gameObject);
+        Run("wait 1");
+        new GameObject("LatePopup").AddComponent<JS_Popup>();
+        Run("click ButtonSettings");
+        Assert.Equal(0.85f, settings.transform.parent.GetChild(settings.transform.GetSiblingIndex() - 1).GetComponent<CanvasGroup>().alpha);
+    }
+
+    [Fact]
+    public void TintedImagesSharingAMaterialEachTakeTheirOwnHueForTheLoadedWorld()
+    {
+        Host.Reset();
+        GameObject node = new GameObject("Resources");
+        node.SetActive(false);
+        PZ_WorldResourcesController resources = node.AddComponent<PZ_WorldResourcesController>();
+        foreach (FieldInfo f in typeof(PZ_WorldResourcesController).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+        {
+            if (f.FieldType.IsArray) f.SetValue(resources, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+        }
+        Material shared = new Material();
+        Image sky = new GameObject("Sky", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+        Image ground = new GameObject("Ground", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+        sky.material = ground.material = shared;
+        SceneBuilder.Set(resources, "tintImage", new[] {
+            new PZ_WorldResourcesController.TintImage { Image = sky, HueShiftW2 = 120 },
+            new PZ_WorldResourcesController.TintImage { Image = ground, HueShiftW2 = 240 } });
+        node.SetActive(true);
+
+        resources.LoadWorldResources(2);
+        Assert.Equal(120, sky.material.GetInt("_HueShift"));
+        Assert.Equal(240, ground.material.GetInt("_HueShift"));
     }
 
     [Fact]

@@ -24,5 +24,10 @@ public class TransitionTests
         Assert.True(alphaAtMiddle >= 1f);
         Assert.Equal(1, end);
         Assert.False(go.activeSelf);
+
+        // A fade in a given colour shows that colour.
+        go.GetComponent<PZ_TransitionController>().StartTransition(null, null, new Color32(255, 0, 0, 255));
+        Host.Run(0.2f);
+        Assert.Equal((1f, 0f, 0f), (image.color.r, image.color.g, image.color.b));
     }
 }

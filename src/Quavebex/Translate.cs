@@ -26,6 +26,7 @@ namespace Quavebex
                 return;
             }
             UpdateText();
+            Localization.OnChangeLang -= UpdateText;
             Localization.OnChangeLang += UpdateText;
         }
 

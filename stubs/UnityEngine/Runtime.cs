@@ -211,6 +211,16 @@ namespace UnityEngine
     {
         readonly Dictionary<string, int> _ints = new Dictionary<string, int>();
 
+        public Material()
+        {
+        }
+
+        public Material(Material source)
+        {
+            name = source.name;
+            _ints = new Dictionary<string, int>(source._ints);
+        }
+
         public void SetInt(string name, int value)
         {
             _ints[name] = value;

@@ -395,6 +395,11 @@ namespace UnityEngine
             get { return _timeScale / 60f; }
         }
 
+        public static float unscaledDeltaTime
+        {
+            get { return 1f / 60f; }
+        }
+
         public static float timeScale
         {
             get { return _timeScale; }
