@@ -86,9 +86,9 @@ public class SE_GameController : PZ_GameController
     private float _bubzDelay = 0;
     private float _bonusDelay = 0;
     private float _firstBonusDelay = 0;
-    private WaitForSeconds _itemStarFirstDelay = new WaitForSeconds(1);
-    private WaitForSeconds _itemStarNextDelay = new WaitForSeconds(1);
-    private WaitForSeconds _itemStarTimeoutDelay = new WaitForSeconds(1);
+    private WaitForSeconds _itemStarFirstDelay = new WaitForSeconds(SE_Constants.ITEM_STAR_FIRST_DELAY);
+    private WaitForSeconds _itemStarNextDelay = new WaitForSeconds(SE_Constants.ITEM_STAR_NEXT_DELAY);
+    private WaitForSeconds _itemStarTimeoutDelay = new WaitForSeconds(SE_Constants.ITEM_TIMEOUT_DELAY);
 
     private Coroutine _itemStarRoutine = null;
     private Coroutine _itemBonusRoutine = null;
@@ -100,8 +100,8 @@ public class SE_GameController : PZ_GameController
     #region MONOBEHAVIOUR METHODS
     private void Start()
     {
-        Application.targetFrameRate = 60;
-        SE_SoundController.Instance.PlayMusic(_musicGame, 0.6f);
+        Application.targetFrameRate = SE_Constants.FRAME_RATE;
+        SE_SoundController.Instance.PlayMusic(_musicGame, SE_Constants.MUSIC_VOLUME_DEFAULT);
     }
 
     private void Update()
@@ -122,7 +122,7 @@ public class SE_GameController : PZ_GameController
 
     public override int GetGameID()
     {
-        return 8;
+        return SE_Constants.GAME_ID;
     }
     public override int GetAnalyticsCustomIndex()
     {
@@ -173,7 +173,7 @@ public class SE_GameController : PZ_GameController
         _isFinished = true;
         Finish(timer);
 
-        SE_SoundController.Instance.FadeMusic(0.1f, 0.02f);
+        SE_SoundController.Instance.FadeMusic(SE_Constants.MUSIC_VOLUME_FADED, 0.02f);
         SE_SoundController.Instance.PlaySound(win ? _soundWin : _soundLose);
 
         float delay = 1;
@@ -212,7 +212,7 @@ public class SE_GameController : PZ_GameController
 
     public override void DestroyGame()
     {
-        SE_SoundController.Instance.FadeMusic(0.6f, 0.1f);
+        SE_SoundController.Instance.FadeMusic(SE_Constants.MUSIC_VOLUME_DEFAULT, 0.1f);
     }
 
     public override void RestartGame(int level, int[] starsZeep, int gameBubz, int[] starsBubz, int bestScore)
@@ -229,11 +229,11 @@ public class SE_GameController : PZ_GameController
         }
         if (_isBonusFinalPerfectItemStar)
         {
-            duration += 1.8f;
+            duration += SE_Constants.SCORE_DELAY_BONUS_FINAL_PERFECT_ITEM_STAR;
         }
         if (_playerController.HasShield)
         {
-            duration += 1.2f;
+            duration += SE_Constants.SCORE_DELAY_BONUS_FINAL_PLAYER_INTACT;
         }
         return duration;
     }
@@ -249,7 +249,7 @@ public class SE_GameController : PZ_GameController
         if (goalBonus > 0)
         {
             _hudController.RemoveBeyondGoal();
-            score = (int)(goalBonus * 500);
+            score = goalBonus * SE_Constants.SCORE_BONUS_FINAL_ITEM_BEYOND_GOAL;
             _hudController.AddScore(score);
             duration++;
         }
@@ -259,9 +259,9 @@ public class SE_GameController : PZ_GameController
 
         if (_isBonusFinalPerfectItemStar)
         {
-            score = 2000;
+            score = SE_Constants.SCORE_BONUS_FINAL_PERFECT_ITEM_STAR;
             _hudController.AddScore(score);
-            duration += 1.8f;
+            duration += SE_Constants.SCORE_DELAY_BONUS_FINAL_PERFECT_ITEM_STAR;
 
             SE_SoundController.Instance.PlaySound(_soundBonusEndPerfect);
             _endBonusAnim.Perfect();
@@ -272,9 +272,9 @@ public class SE_GameController : PZ_GameController
 
         if (_playerController.HasShield)
         {
-            score = 4000;
+            score = SE_Constants.SCORE_BONUS_FINAL_PLAYER_INTACT;
             _hudController.AddScore(score);
-            duration += 1.2f;
+            duration += SE_Constants.SCORE_DELAY_BONUS_FINAL_PLAYER_INTACT;
 
             SE_SoundController.Instance.PlaySound(_soundBonusEndIntact);
             _endBonusAnim.Intact();
@@ -385,7 +385,7 @@ public class SE_GameController : PZ_GameController
         _hudController.AddGoal(1);
         _itemStarRoutine = StartCoroutine(LaunchItemStar(_itemStarNextDelay));
 
-        int score = 500 + 100 * (_chain - 1);
+        int score = SE_Constants.SCORE_ITEM_STAR + SE_Constants.SCORE_ITEM_STAR_CHAIN * (_chain - 1);
         _hudController.AddScore(score);
 
         if (_chain > 0)
@@ -490,7 +490,7 @@ public class SE_GameController : PZ_GameController
                 }
             }
 
-            _obstacleRoutine = StartCoroutine(LaunchObstacle(2f));
+            _obstacleRoutine = StartCoroutine(LaunchObstacle(SE_Constants.PATTERN_PAUSE_DURATION));
         }
         else
         {
@@ -664,12 +664,12 @@ public class SE_GameController : PZ_GameController
                 }
                 else
                 {
-                    _itemBonusRoutine = StartCoroutine(LaunchItemBonus(1f));
+                    _itemBonusRoutine = StartCoroutine(LaunchItemBonus(SE_Constants.ITEM_TIMEOUT_DELAY));
                 }
             }
             else
             {
-                _itemBonusRoutine = StartCoroutine(LaunchItemBonus(1f));
+                _itemBonusRoutine = StartCoroutine(LaunchItemBonus(SE_Constants.ITEM_TIMEOUT_DELAY));
             }
         }
     }
@@ -693,7 +693,7 @@ public class SE_GameController : PZ_GameController
                     }
                     else
                     {
-                        _itemBubzRoutine = StartCoroutine(LaunchItemBubz(1f));
+                        _itemBubzRoutine = StartCoroutine(LaunchItemBubz(SE_Constants.ITEM_TIMEOUT_DELAY));
                     }
                     break;
                 }

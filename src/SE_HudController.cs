@@ -213,8 +213,7 @@ public class SE_HudController : MonoBehaviour
         {
             _goalAnimTimer += Time.deltaTime;
 
-            const float takenTime = 0.75f;
-            var ratio = _goalAnimTimer / takenTime;
+            var ratio = _goalAnimTimer / SE_Constants.GOAL_ANIM_DURATION;
             _goalDisplayed = Mathf.RoundToInt(Mathf.Lerp(_goalLastDisplayed, _goal, ratio));
 
             UpdateGoalText();
@@ -381,7 +380,7 @@ public class SE_HudController : MonoBehaviour
 
     public void AddScore(int add)
     {
-        _scoreAnimDuration = 0.5f;
+        _scoreAnimDuration = SE_Constants.SCORE_ANIM_INCREASE_DURATION;
         _scoreAnimTimer = 0;
         _scoreLastDisplayed = _scoreCurrent;
         _scoreCurrent += add;
@@ -403,7 +402,7 @@ public class SE_HudController : MonoBehaviour
     {
         SE_SoundController.Instance.PlaySound(_soundProgressDecrease);
 
-        _scoreAnimDuration = 2f;
+        _scoreAnimDuration = SE_Constants.SCORE_ANIM_DECREASE_DURATION;
         _scoreAnimTimer = 0;
         _scoreLastDisplayed = _scoreCurrent;
         _scoreCurrent = 0;

@@ -156,7 +156,7 @@ public class SE_ItemController : MonoBehaviour
         {
             case SE_ItemType.bonus:
                 _clip.setSequence(SE_ItemBonusAnim.bonus_pop.ToString(), true);
-                _displayDuration = 3f;
+                _displayDuration = SE_Constants.ITEM_BONUS_DISPLAY_DURATION;
                 SE_SoundController.Instance.PlaySound(_soundBonusPop);
                 break;
             case SE_ItemType.star:

@@ -72,7 +72,7 @@ public class SE_SoundController : PZ_SoundController {
 
     // Sounds & Music
     public void PlayMusic (AudioClip clip) {
-        PlayMusic (clip, 0.6f);
+        PlayMusic (clip, SE_Constants.MUSIC_VOLUME_DEFAULT);
     }
 
     public void PlayMusic (AudioClip clip, float volume) {
@@ -94,7 +94,7 @@ public class SE_SoundController : PZ_SoundController {
     }
 
     public void PlaySound (AudioClip clip) {
-        PlaySound (clip, 0.5f);
+        PlaySound (clip, SE_Constants.SOUND_VOLUME_DEFAULT);
     }
 
     public void PlaySound (AudioClip clip, float volume) {
@@ -103,7 +103,7 @@ public class SE_SoundController : PZ_SoundController {
     }
 
     public void PlaySoundWithPitch (AudioClip clip, float pitch) {
-        PlaySoundWithPitch (clip, pitch, 0.5f);
+        PlaySoundWithPitch (clip, pitch, SE_Constants.SOUND_VOLUME_DEFAULT);
     }
 
     public void PlaySoundWithPitch (AudioClip clip, float pitch, float volume) {
@@ -112,7 +112,7 @@ public class SE_SoundController : PZ_SoundController {
     }
 
     public void PlaySoundWithRandomPitch (AudioClip clip, float pitchMin, float pitchMax) {
-        PlaySoundWithRandomPitch (clip, pitchMin, pitchMax, 0.5f);
+        PlaySoundWithRandomPitch (clip, pitchMin, pitchMax, SE_Constants.SOUND_VOLUME_DEFAULT);
     }
 
     public void PlaySoundWithRandomPitch (AudioClip clip, float pitchMin, float pitchMax, float volume) {
@@ -126,7 +126,7 @@ public class SE_SoundController : PZ_SoundController {
     }
     
     public void PlaySoundLoop (AudioClip clip) {
-        PlaySoundLoop (clip, 0.5f);
+        PlaySoundLoop (clip, SE_Constants.SOUND_VOLUME_DEFAULT);
     }
 
     public void PlaySoundLoop (AudioClip clip, float volume) {
