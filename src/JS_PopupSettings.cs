@@ -89,11 +89,11 @@ public class JS_PopupSettings : JS_Popup
 
         var soundState = PZ_DatasController.RetrieveIntValue(_gamePathPrefix, "keySoundState", 1);
         UpdateButton(_buttonSound, soundState == 0 ? "Off" : "On");
-        SE_SoundController.Instance.SetSoundMute(soundState == 0 ? true : false);
+        SE_SoundController.Instance.SetSoundMute(soundState == 0);
 
         var musicState = PZ_DatasController.RetrieveIntValue(_gamePathPrefix, "keyMusicState", 1);
         UpdateButton(_buttonMusic, musicState == 0 ? "Off" : "On");
-        SE_SoundController.Instance.SetMusicMute(musicState == 0 ? true : false);
+        SE_SoundController.Instance.SetMusicMute(musicState == 0);
     }
 
     // =======================================
@@ -195,7 +195,7 @@ public class JS_PopupSettings : JS_Popup
         var newState = PZ_DatasController.RetrieveIntValue(_gamePathPrefix, "keySoundState", 1) == 1 ? 0 : 1;
         PZ_DatasController.SaveIntValue(_gamePathPrefix, "keySoundState", newState);
         UpdateButton(_buttonSound, newState == 0 ? "Off" : "On");
-        SE_SoundController.Instance.SetSoundMute(newState == 0 ? true : false);
+        SE_SoundController.Instance.SetSoundMute(newState == 0);
     }
 
     public void ChangeMusicState()
@@ -204,7 +204,7 @@ public class JS_PopupSettings : JS_Popup
         var newState = PZ_DatasController.RetrieveIntValue(_gamePathPrefix, "keyMusicState", 1) == 1 ? 0 : 1;
         PZ_DatasController.SaveIntValue(_gamePathPrefix, "keyMusicState", newState);
         UpdateButton(_buttonMusic, newState == 0 ? "Off" : "On");
-        SE_SoundController.Instance.SetMusicMute(newState == 0 ? true : false);
+        SE_SoundController.Instance.SetMusicMute(newState == 0);
     }
 
     public void Reinit()

@@ -20,11 +20,11 @@ public class PZ_GAFAnimController : MonoBehaviour
         _clip = GetComponentInChildren<GAFMovieClip>();
         if (isReusable)
         {
-            _clip.addTrigger(new System.Action<GAFBaseClip>(EndAnim), _clip.getFramesCount());
+            _clip.addTrigger(EndAnim, _clip.getFramesCount());
         }
         else
         {
-            _clip.addTrigger(new System.Action<GAFBaseClip>(DestroyAnim), _clip.getFramesCount());
+            _clip.addTrigger(DestroyAnim, _clip.getFramesCount());
         }
     }
 
@@ -36,13 +36,13 @@ public class PZ_GAFAnimController : MonoBehaviour
     #region Public Methods        
     #endregion
     #region Private Methods
-    void EndAnim(GAFInternal.Core.GAFBaseClip clip)
+    void EndAnim(GAFBaseClip clip)
     {
         gameObject.SetActive(false);
         _clip.stop();
     }
 
-    void DestroyAnim(GAFInternal.Core.GAFBaseClip clip)
+    void DestroyAnim(GAFBaseClip clip)
     {
         Destroy(_clip);
         Destroy(gameObject);

@@ -161,8 +161,8 @@ public class PZ_HomeController :MonoBehaviour
 		int columnGrid = 1;
 		int numColMax = 3;
 		this.worldContainer.GetComponent<RectTransform>().anchorMax = new Vector2(this._worldTotalScreen,1f);
-		float columnWidth = 1.0f/(float)columnGrid;
-		float gridWidth = 1.0f/(float)(this._worldTotalScreen*numColMax);
+		float columnWidth = 1.0f/columnGrid;
+		float gridWidth = 1.0f/(this._worldTotalScreen*numColMax);
 		
 		int currentCol = 1;
 		int currentGrid = (currentCol-1)*numColMax+1;
@@ -273,10 +273,10 @@ public class PZ_HomeController :MonoBehaviour
 	void InitializeLevels()
 	{
 		this._levelCurrentScreen = 1;
-		this._levelTotalScreen = Mathf.CeilToInt((float)this.gameNumLevels/(float)(this.gameLevelsNumRows*this.gameLevelsNumCols));
+		this._levelTotalScreen = Mathf.CeilToInt((float)this.gameNumLevels/(this.gameLevelsNumRows*this.gameLevelsNumCols));
 		this.levelContainer.GetComponent<RectTransform>().anchorMax = new Vector2(this._levelTotalScreen,1f);
-		float heigthGrid = 1.0f/(float)this.gameLevelsNumRows;
-		float widhtGrid = 1.0f/(float)(this._levelTotalScreen*this.gameLevelsNumCols);
+		float heigthGrid = 1.0f/this.gameLevelsNumRows;
+		float widhtGrid = 1.0f/(this._levelTotalScreen*this.gameLevelsNumCols);
 		
 		int currentCol = 1;
 		int currentGrid = (currentCol-1)*this.gameLevelsNumCols+1;
@@ -351,7 +351,7 @@ public class PZ_HomeController :MonoBehaviour
 		float scale = 1.0f;
 		
 		int currentRow = 1;
-		float columnWidth = (1.0f/(float)this._tutorialTotalScreen)*(2-scale);
+		float columnWidth = (1.0f/this._tutorialTotalScreen)*(2-scale);
 		float minY = (currentRow-1)*columnWidth*scale;
 		float maxY = (currentRow)*columnWidth*scale;
 
@@ -592,12 +592,12 @@ public class PZ_HomeController :MonoBehaviour
 		
 		if(this._uLives > 0)
 		{
-			Debug.Log("currentloaded = "+this._loadedWorldResources+", nextToLoad = "+Mathf.CeilToInt((float)level/(float)this.gameNumLevels));
+			Debug.Log("currentloaded = "+this._loadedWorldResources+", nextToLoad = "+Mathf.CeilToInt((float)level/this.gameNumLevels));
 			
-			if(this._loadedWorldResources != Mathf.CeilToInt((float)level/(float)this.gameNumLevels))
+			if(this._loadedWorldResources != Mathf.CeilToInt((float)level/this.gameNumLevels))
 			{
 				Debug.Log("Need to change");
-				this._loadedWorldResources = Mathf.CeilToInt((float)level/(float)this.gameNumLevels);
+				this._loadedWorldResources = Mathf.CeilToInt((float)level/this.gameNumLevels);
 				this.wrController.LoadWorldResources(this._loadedWorldResources);
 			}
 			
@@ -786,7 +786,7 @@ public class PZ_HomeController :MonoBehaviour
 		}
 		MoveLevelScroll();
 		
-		this.pagingController.InitializeWithDatas(Mathf.CeilToInt((float)this.gameNumLevels/(float)(this.gameLevelsNumRows*this.gameLevelsNumCols)),this._levelCurrentScreen-1);
+		this.pagingController.InitializeWithDatas(Mathf.CeilToInt((float)this.gameNumLevels/(this.gameLevelsNumRows*this.gameLevelsNumCols)),this._levelCurrentScreen-1);
 	}
 
 	public void LeftButtonClicked()
@@ -911,15 +911,11 @@ public class PZ_HomeController :MonoBehaviour
 	{
 		Image image = button.GetComponent<Image>();
 		
-		
 		string spritePath = "Games/QuavebexGames/ui/"+image.sprite.name;
 		
 		spritePath = spritePath.Substring(0,spritePath.LastIndexOf("-")+1)+state;
 		
-		Sprite newSprite = Resources.Load<Sprite>(spritePath);
-		
-		image.sprite = newSprite;
-		
+		image.sprite = Resources.Load<Sprite>(spritePath);
 	}
 	
 	void DataControllerUpdateForWorlds()

@@ -74,7 +74,7 @@ public class PZ_LevelController : MonoBehaviour
         // n0 adds group separators and no decimals, e.g. 12345 shows as 12,345 under an English
         // culture.
         this.bestScoreLabel.text = _isUnlocked ? bestScore.ToString("n0") : Quavebex.Localization.GetText("games.ui.locked").ToUpper();
-        this.bestScoreLabel.color = _isUnlocked ? new Color32(textColor.r, textColor.g, textColor.b, textColor.a) : new Color32(75, 75, 75, 255);
+        this.bestScoreLabel.color = _isUnlocked ? textColor : new Color32(75, 75, 75, 255);
         this.bestScoreLabel.alignment = TextAnchor.MiddleCenter;
 
         this.background.material = _isUnlocked ? this.hueMaterial : Resources.Load<Material>("Games/QuavebexGames/Materials/HueGrey");

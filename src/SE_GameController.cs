@@ -135,8 +135,7 @@ public class SE_GameController : PZ_GameController
     private int _chainEffectSide;
     private void InitializeConfig(int level)
     {
-        TextAsset splasdEscapeConfig = Resources.Load<TextAsset>("Games/SplashEscape/configs/config");
-        string jsonString = splasdEscapeConfig.text;
+        string jsonString = Resources.Load<TextAsset>("Games/SplashEscape/configs/config").text;
 
         string configString = jsonString.Substring(jsonString.IndexOf("[") + 2, jsonString.LastIndexOf("]") - jsonString.IndexOf("[") - 2);
         string[] configs = configString.Split(new string[] { ",\n" }, System.StringSplitOptions.None);
@@ -242,15 +241,13 @@ public class SE_GameController : PZ_GameController
     {
         yield return new WaitForSeconds(delay);
 
-        int score;
         float duration = 0;
 
         int goalBonus = _hudController.Goal - _levelData.goal;
         if (goalBonus > 0)
         {
             _hudController.RemoveBeyondGoal();
-            score = goalBonus * SE_Constants.SCORE_BONUS_FINAL_ITEM_BEYOND_GOAL;
-            _hudController.AddScore(score);
+            _hudController.AddScore(goalBonus * SE_Constants.SCORE_BONUS_FINAL_ITEM_BEYOND_GOAL);
             duration++;
         }
 
@@ -259,8 +256,7 @@ public class SE_GameController : PZ_GameController
 
         if (_isBonusFinalPerfectItemStar)
         {
-            score = SE_Constants.SCORE_BONUS_FINAL_PERFECT_ITEM_STAR;
-            _hudController.AddScore(score);
+            _hudController.AddScore(SE_Constants.SCORE_BONUS_FINAL_PERFECT_ITEM_STAR);
             duration += SE_Constants.SCORE_DELAY_BONUS_FINAL_PERFECT_ITEM_STAR;
 
             SE_SoundController.Instance.PlaySound(_soundBonusEndPerfect);
@@ -272,8 +268,7 @@ public class SE_GameController : PZ_GameController
 
         if (_playerController.HasShield)
         {
-            score = SE_Constants.SCORE_BONUS_FINAL_PLAYER_INTACT;
-            _hudController.AddScore(score);
+            _hudController.AddScore(SE_Constants.SCORE_BONUS_FINAL_PLAYER_INTACT);
             duration += SE_Constants.SCORE_DELAY_BONUS_FINAL_PLAYER_INTACT;
 
             SE_SoundController.Instance.PlaySound(_soundBonusEndIntact);

@@ -543,7 +543,7 @@ public class SE_HudController : MonoBehaviour
         int sound = PZ_DatasController.RetrieveIntValue(_gamePathPrefix, "keySoundState", 1) == 1 ? 0 : 1;
         PZ_DatasController.SaveIntValue(_gamePathPrefix, "keySoundState", sound);
         UpdateButton(_buttonSound, sound == 0 ? "off" : "on");
-        SE_SoundController.Instance.SetSoundMute(sound == 0 ? true : false);
+        SE_SoundController.Instance.SetSoundMute(sound == 0);
         return sound;
     }
 
@@ -552,7 +552,7 @@ public class SE_HudController : MonoBehaviour
         int music = PZ_DatasController.RetrieveIntValue(_gamePathPrefix, "keyMusicState", 1) == 1 ? 0 : 1;
         PZ_DatasController.SaveIntValue(_gamePathPrefix, "keyMusicState", music);
         UpdateButton(_buttonMusic, music == 0 ? "off" : "on");
-        SE_SoundController.Instance.SetMusicMute(music == 0 ? true : false);
+        SE_SoundController.Instance.SetMusicMute(music == 0);
         return music;
     }
 }

@@ -19,7 +19,7 @@ public class SE_ScoreAnimController : MonoBehaviour {
         if (chain > 99)
             chain = 99;
         
-        int n1 = (int)(chain / 10);
+        int n1 = chain / 10;
         int n2 = chain % 10;
 
         _number01.sprite = Resources.Load<Sprite> ("Games/SplashEscape/sprites/effects/chain/chain_0" + n1);
