@@ -90,7 +90,7 @@ public class JS_Popup : MonoBehaviour
         activatePopup();
         popupsQueue.AddLast(this);
         updateSize();
-        JS_CoroutineContext.context.StartCoroutine(waitAniamtionProcess(() =>
+        JS_CoroutineContext.context.StartCoroutine(waitAnimationProcess(() =>
         {
             onChangePopupQueue();
         }));
@@ -161,7 +161,7 @@ public class JS_Popup : MonoBehaviour
 
     public virtual void HidePopup()
     {
-        JS_CoroutineContext.context.StartCoroutine(waitAniamtionProcess(() =>
+        JS_CoroutineContext.context.StartCoroutine(waitAnimationProcess(() =>
         {
             updateSize();
             if (!isHidden)
@@ -203,7 +203,7 @@ public class JS_Popup : MonoBehaviour
 
     private static bool animationInProcess;
     
-    private static IEnumerator waitAniamtionProcess(System.Action action)
+    private static IEnumerator waitAnimationProcess(System.Action action)
     {
         while (animationInProcess)
         {

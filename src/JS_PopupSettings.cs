@@ -115,14 +115,14 @@ public class JS_PopupSettings : JS_Popup
     // =======================================
     private void UpdateButton(Image button, string state)
     {
-        var str = button.sprite.name;
+        var spriteName = button.sprite.name;
 
-        int idLen = str.Contains("On") ? 2 : 3;
-        str = str.Substring(0, str.Length-idLen);
-        str = str + state;
+        int idLen = spriteName.Contains("On") ? 2 : 3;
+        spriteName = spriteName.Substring(0, spriteName.Length-idLen);
+        spriteName = spriteName + state;
 
         Sprite sprite = null;
-        HelperAtlas.instance.AllSprites.TryGetValue(str, out sprite);
+        HelperAtlas.instance.AllSprites.TryGetValue(spriteName, out sprite);
         if (sprite != null)
             button.sprite = sprite;
     }

@@ -158,21 +158,21 @@ public class PZ_HomeController :MonoBehaviour
 
 		this._worldCurrentScreen = 1;
 		this._worldTotalScreen = 1;
-		int columnGrid = 1;
+		int numRowMax = 1;
 		int numColMax = 3;
 		this.worldContainer.GetComponent<RectTransform>().anchorMax = new Vector2(this._worldTotalScreen,1f);
-		float columnWidth = 1.0f/columnGrid;
-		float gridWidth = 1.0f/(this._worldTotalScreen*numColMax);
+		float heightGrid = 1.0f/numRowMax;
+		float widthGrid = 1.0f/(this._worldTotalScreen*numColMax);
 		
 		int currentCol = 1;
 		int currentGrid = (currentCol-1)*numColMax+1;
 		
-		int currentRow = columnGrid;
+		int currentRow = numRowMax;
 		
-		float minX = (currentGrid-1)*gridWidth;
-		float maxX = (currentGrid)*gridWidth;
-		float minY = (currentRow-1)*columnWidth;
-		float maxY = (currentRow)*columnWidth;
+		float minX = (currentGrid-1)*widthGrid;
+		float maxX = (currentGrid)*widthGrid;
+		float minY = (currentRow-1)*heightGrid;
+		float maxY = (currentRow)*heightGrid;
 		
 		// GET World Unlock
 		int currentWorld = PZ_DatasController.RetrieveIntValue(this.gamePathPrefix,"keyWorld",1);
@@ -209,19 +209,19 @@ public class PZ_HomeController :MonoBehaviour
 			{
 				if(--currentRow== 0)
 				{
-					currentRow = columnGrid;
+					currentRow = numRowMax;
 					++currentCol;
 				}
-				minY = (currentRow-1)*columnWidth;
-				maxY = (currentRow)*columnWidth;
+				minY = (currentRow-1)*heightGrid;
+				maxY = (currentRow)*heightGrid;
 				
 				currentGrid = (currentCol-1)*numColMax+1;
 			}
 			else
 				++currentGrid;
 			
-			minX = (currentGrid-1)*gridWidth;
-			maxX = (currentGrid)*gridWidth;
+			minX = (currentGrid-1)*widthGrid;
+			maxX = (currentGrid)*widthGrid;
 		}
 	}
 	
@@ -275,18 +275,18 @@ public class PZ_HomeController :MonoBehaviour
 		this._levelCurrentScreen = 1;
 		this._levelTotalScreen = Mathf.CeilToInt((float)this.gameNumLevels/(this.gameLevelsNumRows*this.gameLevelsNumCols));
 		this.levelContainer.GetComponent<RectTransform>().anchorMax = new Vector2(this._levelTotalScreen,1f);
-		float heigthGrid = 1.0f/this.gameLevelsNumRows;
-		float widhtGrid = 1.0f/(this._levelTotalScreen*this.gameLevelsNumCols);
+		float heightGrid = 1.0f/this.gameLevelsNumRows;
+		float widthGrid = 1.0f/(this._levelTotalScreen*this.gameLevelsNumCols);
 		
 		int currentCol = 1;
 		int currentGrid = (currentCol-1)*this.gameLevelsNumCols+1;
 		
 		int currentRow = this.gameLevelsNumRows;
 		
-		float minX = (currentGrid-1)*widhtGrid;
-		float maxX = (currentGrid)*widhtGrid;
-		float minY = (currentRow-1)*heigthGrid;
-		float maxY = (currentRow)*heigthGrid;
+		float minX = (currentGrid-1)*widthGrid;
+		float maxX = (currentGrid)*widthGrid;
+		float minY = (currentRow-1)*heightGrid;
+		float maxY = (currentRow)*heightGrid;
 		
 		for(int l = 1; l <= gameNumLevels; ++l)
 		{
@@ -312,8 +312,8 @@ public class PZ_HomeController :MonoBehaviour
 			}
 			else
 			{
-				levelRect.anchorMin = new Vector2((currentGrid)*widhtGrid,minY);
-				levelRect.anchorMax = new Vector2((currentGrid+1+1)*widhtGrid,maxY);
+				levelRect.anchorMin = new Vector2((currentGrid)*widthGrid,minY);
+				levelRect.anchorMax = new Vector2((currentGrid+1+1)*widthGrid,maxY);
 			}
 			
 			if(l%this.gameLevelsNumCols == 0)
@@ -323,16 +323,16 @@ public class PZ_HomeController :MonoBehaviour
 					currentRow = this.gameLevelsNumRows;
 					++currentCol;
 				}
-				minY = (currentRow-1)*heigthGrid;
-				maxY = (currentRow)*heigthGrid;
+				minY = (currentRow-1)*heightGrid;
+				maxY = (currentRow)*heightGrid;
 				
 				currentGrid = (currentCol-1)*this.gameLevelsNumCols+1;
 			}
 			else
 				++currentGrid;
 			
-			minX = (currentGrid-1)*widhtGrid;
-			maxX = (currentGrid)*widhtGrid;
+			minX = (currentGrid-1)*widthGrid;
+			maxX = (currentGrid)*widthGrid;
 		}
 	}
 	
@@ -350,30 +350,30 @@ public class PZ_HomeController :MonoBehaviour
 		
 		float scale = 1.0f;
 		
-		int currentRow = 1;
+		int currentCol = 1;
 		float columnWidth = (1.0f/this._tutorialTotalScreen)*(2-scale);
-		float minY = (currentRow-1)*columnWidth*scale;
-		float maxY = (currentRow)*columnWidth*scale;
+		float minX = (currentCol-1)*columnWidth*scale;
+		float maxX = (currentCol)*columnWidth*scale;
 
 		for(int l = 1; l <= _tutorialTotalScreen; ++l)
 		{	
-			GameObject level = GameObject.Instantiate(this.tutorialPrefab);
+			GameObject page = GameObject.Instantiate(this.tutorialPrefab);
 			
-			level.transform.SetParent(this.tutorialContainer.transform);
-			RectTransform levelRect = level.GetComponent<RectTransform>();
+			page.transform.SetParent(this.tutorialContainer.transform);
+			RectTransform pageRect = page.GetComponent<RectTransform>();
 			
-			level.transform.localPosition = Vector3.zero;
-			level.transform.localScale = Vector3.one;
-			levelRect.anchorMin = new Vector2(minY,0f);
-			levelRect.anchorMax = new Vector2(maxY,1f);
-			levelRect.offsetMin = new Vector2(0f,0f);
-			levelRect.offsetMax = new Vector2(0f,0f);
+			page.transform.localPosition = Vector3.zero;
+			page.transform.localScale = Vector3.one;
+			pageRect.anchorMin = new Vector2(minX,0f);
+			pageRect.anchorMax = new Vector2(maxX,1f);
+			pageRect.offsetMin = new Vector2(0f,0f);
+			pageRect.offsetMax = new Vector2(0f,0f);
 			
-			level.GetComponent<PZ_TutorialController>().InitializeWithDatas(this.gamePathPrefix, l, sprites[l-1],this.tutorialTextColor,GetTutorialImageText(tutorialDatas.text,l));
+			page.GetComponent<PZ_TutorialController>().InitializeWithDatas(this.gamePathPrefix, l, sprites[l-1],this.tutorialTextColor,GetTutorialImageText(tutorialDatas.text,l));
 			
-			++currentRow;
-			minY = (currentRow-1)*columnWidth*scale;
-			maxY = (currentRow)*columnWidth*scale;
+			++currentCol;
+			minX = (currentCol-1)*columnWidth*scale;
+			maxX = (currentCol)*columnWidth*scale;
 		}
 	}
 	
@@ -498,20 +498,20 @@ public class PZ_HomeController :MonoBehaviour
 		
 		int firstLevel = (world-1)*this.gameNumLevels + 1;
 		int lastLevel = this.gameNumLevels * world;
-		int temp;
+		int levelWon;
 		int result = 1;
 		
 		foreach(string level in levelsWon.Split('#'))
 		{
 			if(level != "")
 			{
-				temp = int.Parse(level);
+				levelWon = int.Parse(level);
 				
-				if(temp >= firstLevel && temp <= lastLevel)
+				if(levelWon >= firstLevel && levelWon <= lastLevel)
 				{
-					if(temp > result)
+					if(levelWon > result)
 					{
-						result = temp;
+						result = levelWon;
 					}
 				}
 			}
@@ -524,18 +524,18 @@ public class PZ_HomeController :MonoBehaviour
 	{
 		string levelsWon = PZ_DatasController.RetrieveStringValue(this.gamePathPrefix,"keyLevelsWon","");
 		
-		int temp;
+		int levelWon;
 		int result = 1;
 		
 		foreach(string level in levelsWon.Split('#'))
 		{
 			if(level != "")
 			{
-				temp = int.Parse(level);
+				levelWon = int.Parse(level);
 				
-				if(temp > result)
+				if(levelWon > result)
 				{
-					result = temp;
+					result = levelWon;
 				}
 			}
 		}
@@ -605,12 +605,12 @@ public class PZ_HomeController :MonoBehaviour
 			
 			int bestScore = PZ_DatasController.RetrieveIntValue(this.gamePathPrefix,"keyBestScoreLevel"+level,0);
 			
-			int starsZepp = Random.Range(PZ_PlayFabController.GetMinInGameBubz(level),PZ_PlayFabController.GetMaxInGameBubz(level)+1);
-			int[] starsEliteZepp = PZ_PlayFabController.GetStarsZeep(level);
+			int gameBubz = Random.Range(PZ_PlayFabController.GetMinInGameBubz(level),PZ_PlayFabController.GetMaxInGameBubz(level)+1);
+			int[] starsZeep = PZ_PlayFabController.GetStarsZeep(level);
 			
-			int[] starsEliteBubz = PZ_PlayFabController.GetStarsBubz(level);
+			int[] starsBubz = PZ_PlayFabController.GetStarsBubz(level);
 			
-			this.gameController.StartGame(level,starsEliteZepp,starsZepp,starsEliteBubz,bestScore);
+			this.gameController.StartGame(level,starsZeep,gameBubz,starsBubz,bestScore);
 		}
 		
 		if(transitionController)
@@ -922,19 +922,19 @@ public class PZ_HomeController :MonoBehaviour
 	{
 		if(PZ_DatasController.RetrieveIntValue("","keyIsUpdateWorld",0) != 1)
 		{
-			string s;
-			int r;
-			foreach(string str in new string[]{"JardinSecret", "JellyBeach", "BatBatFurax", "TreasureHunt"})
+			string levelsWon;
+			int nextLevel;
+			foreach(string prefix in new string[]{"JardinSecret", "JellyBeach", "BatBatFurax", "TreasureHunt"})
 			{
-				s = "";
+				levelsWon = "";
 				
-				r = PZ_DatasController.RetrieveIntValue(str,"keyLevel",1);
-				for(int i = 1; i < r; ++i)
+				nextLevel = PZ_DatasController.RetrieveIntValue(prefix,"keyLevel",1);
+				for(int i = 1; i < nextLevel; ++i)
 				{
-					s +="#"+i;
+					levelsWon +="#"+i;
 				}
 				
-				PZ_DatasController.SaveStringValue(str,"keyLevelsWon",s);
+				PZ_DatasController.SaveStringValue(prefix,"keyLevelsWon",levelsWon);
 			}
 			
 			PZ_DatasController.SaveIntValue("","keyIsUpdateWorld",1);

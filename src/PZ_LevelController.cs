@@ -122,13 +122,13 @@ public class PZ_LevelController : MonoBehaviour
     {
         if (_isUnlocked)
         {
-            PZ_HomeController _homeController = this.GetComponentInParent<PZ_HomeController>();
+            PZ_HomeController homeController = this.GetComponentInParent<PZ_HomeController>();
             // The first click through the shared guard wins; later clicks on any button are
             // ignored until isClicked is cleared.
-            if (_homeController != null && !isClicked)
+            if (homeController != null && !isClicked)
             {
                 PZ_LevelController.isClicked = true;
-                _homeController.StartLevel(_level);
+                homeController.StartLevel(_level);
             }
         }
     }

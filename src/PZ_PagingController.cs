@@ -26,7 +26,7 @@ public class PZ_PagingController : MonoBehaviour
         // off a stale dot.
         _currentScreen = -1;
         _images = new Image[numScreens];
-        RectTransform _rectTransform = null;
+        RectTransform rectTransform = null;
         GameObject pagingCopy;
 
         float width = -1.0f;
@@ -40,19 +40,19 @@ public class PZ_PagingController : MonoBehaviour
             pagingCopy.transform.localScale = Vector3.one;
             _images[i] = pagingCopy.GetComponent<Image>();
 
-            _rectTransform = pagingCopy.GetComponent<RectTransform>();
+            rectTransform = pagingCopy.GetComponent<RectTransform>();
             if (x < 0)
             {
-                width = _rectTransform.anchorMax.x - _rectTransform.anchorMin.x;
+                width = rectTransform.anchorMax.x - rectTransform.anchorMin.x;
                 // The first dot's anchor span sets the dot width, and the row starts left of
                 // centre by half its total width: width 0.1 and 5 screens give x = 0.25, so the
                 // dots span 0.25 to 0.75.
                 x = 0.5f - width / 2 * numScreens;
             }
 
-            _rectTransform.anchorMin = new Vector2(x, 0.0f);
-            _rectTransform.anchorMax = new Vector2(x + width, 1.0f);
-            _rectTransform.offsetMin = _rectTransform.offsetMax = Vector2.zero;
+            rectTransform.anchorMin = new Vector2(x, 0.0f);
+            rectTransform.anchorMax = new Vector2(x + width, 1.0f);
+            rectTransform.offsetMin = rectTransform.offsetMax = Vector2.zero;
             x += width;
         }
 

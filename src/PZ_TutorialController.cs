@@ -65,27 +65,27 @@ public class PZ_TutorialController : MonoBehaviour
         {
             Text label;
             RectTransform labelRectTransform;
-            foreach (PZ_TutorialImageText _ImageText in tutorialImageText)
+            foreach (PZ_TutorialImageText imageText in tutorialImageText)
             {
                 // id is a 1-based index into imageLabels; 0 or less skips the entry, and an id
                 // past the array length throws IndexOutOfRangeException.
-                if (_ImageText.id > 0)
+                if (imageText.id > 0)
                 {
-                    label = this.imageLabels[_ImageText.id - 1];
+                    label = this.imageLabels[imageText.id - 1];
                     label.gameObject.SetActive(true);
 
                     // E.g. label 1 on page 2 with prefix Game reads the key
                     // game.tutorialDescription2.imageText1.
-                    label.text = Quavebex.Localization.GetText(gamePathPrefix.ToLower() + ".tutorialDescription" + id + ".imageText" + _ImageText.id).ToUpper();
-                    label.color = _ImageText.color;
+                    label.text = Quavebex.Localization.GetText(gamePathPrefix.ToLower() + ".tutorialDescription" + id + ".imageText" + imageText.id).ToUpper();
+                    label.color = imageText.color;
 
                     labelRectTransform = label.GetComponent<RectTransform>();
 
                     label.transform.localPosition = Vector3.zero;
                     label.transform.localScale = Vector3.one;
 
-                    labelRectTransform.anchorMin = _ImageText.anchorMin;
-                    labelRectTransform.anchorMax = _ImageText.anchorMax;
+                    labelRectTransform.anchorMin = imageText.anchorMin;
+                    labelRectTransform.anchorMax = imageText.anchorMax;
                     // Zero offsets make the label fill exactly the anchor box given by the entry.
                     labelRectTransform.offsetMin = Vector2.zero;
                     labelRectTransform.offsetMax = Vector2.zero;
@@ -100,13 +100,13 @@ public class PZ_TutorialController : MonoBehaviour
 
         if (_tutorialImageText != null)
         {
-            foreach (PZ_TutorialImageText _ImageText in _tutorialImageText)
+            foreach (PZ_TutorialImageText imageText in _tutorialImageText)
             {
-                if (_ImageText.id > 0)
+                if (imageText.id > 0)
                 {
-                    Text label = this.imageLabels[_ImageText.id - 1];
+                    Text label = this.imageLabels[imageText.id - 1];
                     // Only the text is refreshed; position and colour stay as OnEnable set them.
-                    label.text = Quavebex.Localization.GetText(_gamePathPrefix.ToLower() + ".tutorialDescription" + _id + ".imageText" + _ImageText.id).ToUpper();
+                    label.text = Quavebex.Localization.GetText(_gamePathPrefix.ToLower() + ".tutorialDescription" + _id + ".imageText" + imageText.id).ToUpper();
                 }
             }
         }

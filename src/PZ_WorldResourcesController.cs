@@ -60,15 +60,15 @@ public class PZ_WorldResourcesController : MonoBehaviour {
         {
             for (int i = 0; i < sprites.Length; i++)
             {
-                Sprite eSprite = Resources.Load<Sprite>("Games/" + gamePathPrefix + "/worldresources" + world + "/" + sprites[i].Sprite.sprite.name);
+                Sprite sprite = Resources.Load<Sprite>("Games/" + gamePathPrefix + "/worldresources" + world + "/" + sprites[i].Sprite.sprite.name);
 
-                if (eSprite == null)
+                if (sprite == null)
                 {
                     sprites[i].Sprite.color = new Color32(255, 255, 255, 0);
                 }
                 else
                 {
-                    sprites[i].Sprite.sprite = eSprite;
+                    sprites[i].Sprite.sprite = sprite;
                     sprites[i].Sprite.color = sprites[i].Color;
                 }
             }
@@ -78,15 +78,15 @@ public class PZ_WorldResourcesController : MonoBehaviour {
         {
             for (int i = 0; i < images.Length; i++)
             {
-                Sprite eImage = Resources.Load<Sprite>("Games/" + gamePathPrefix + "/worldresources" + world + "/" + images[i].Image.sprite.name);
+                Sprite sprite = Resources.Load<Sprite>("Games/" + gamePathPrefix + "/worldresources" + world + "/" + images[i].Image.sprite.name);
 
-                if (eImage == null)
+                if (sprite == null)
                 {
                     images[i].Image.color = new Color32(255, 255, 255, 0);
                 }
                 else
                 {
-                    images[i].Image.sprite = eImage;
+                    images[i].Image.sprite = sprite;
                     images[i].Image.color = images[i].Color;
                 }
             }

@@ -168,17 +168,17 @@ public class SE_HudController : MonoBehaviour
     {
         get
         {
-            int num = 0;
+            int numStars = 0;
 
             for (int i = 0; i < _stars.Length; i++)
             {
                 if (_stars[i].GetComponentsInChildren<Image>()[1].enabled)
                 {
-                    num++;
+                    numStars++;
                 }
             }
 
-            return num;
+            return numStars;
         }
     }
 
@@ -531,11 +531,11 @@ public class SE_HudController : MonoBehaviour
 
     void UpdateButton(Button button, string state)
     {
-        var theImage = button.GetComponent<Image>();
-        var currentName = "Games/QuavebexGames/ui/" + theImage.sprite.name;
+        var image = button.GetComponent<Image>();
+        var currentName = "Games/QuavebexGames/ui/" + image.sprite.name;
         currentName = currentName.Substring(0, currentName.LastIndexOf("-") + 1) + state;
         var sprite = Resources.Load<Sprite>(currentName);
-        theImage.sprite = sprite;
+        image.sprite = sprite;
     }
 
     public int ChangeSoundState()

@@ -28,7 +28,7 @@ public class SE_PlayerController : MonoBehaviour {
 
     private Vector3 _initialPosition;
     private bool _hasShield, _isDead, _isInjured, _isCollecting, _hasAvoided;
-    private int _animWinCpt;
+    private int _animWinCount;
 
     public bool IsSleeping {
         get { return !_rb2d.simulated; }
@@ -105,7 +105,7 @@ public class SE_PlayerController : MonoBehaviour {
     public void Initialize () {
         gameObject.transform.localPosition = _initialPosition;
 
-        _animWinCpt = 0;
+        _animWinCount = 0;
 
         _isInjured = false;
         _isCollecting = false;
@@ -309,9 +309,9 @@ public class SE_PlayerController : MonoBehaviour {
     }
 
     private void ClipEndWin (GAFBaseClip clip) {
-        _animWinCpt++;
+        _animWinCount++;
 
-        if (_animWinCpt >= 2) {
+        if (_animWinCount >= 2) {
             _clip.setSequence (SE_PlayerAnim.bubulle_idle.ToString (), true);
         }
     }
