@@ -19,9 +19,6 @@ public class PZ_PlayFabController : MonoBehaviour
     public static List<int[]> starsZeep;
 
 	private const int minInGameBubz = 1;
-	/// <summary>
-	/// Also supplies the value 10 inside both tables, wherever a goal equals 10.
-	/// </summary>
 	private const int maxInGameBubz = 10;
 
     static PZ_PlayFabController()
@@ -42,14 +39,12 @@ public class PZ_PlayFabController : MonoBehaviour
         _starsBubz.Add(new int[] { 3, 6, 9 }); // level 7
         _starsBubz.Add(new int[] { 4, 8, 12 }); // level 8
         _starsBubz.Add(new int[] { 4, 8, 12 }); // level 9
-		// maxInGameBubz is 10, so this row reads {5, 10, 15}.
-		_starsBubz.Add(new int[] { 5, maxInGameBubz, 15 }); // level 10
+        _starsBubz.Add(new int[] { 5, 10, 15 }); // level 10
         _starsBubz.Add(new int[] { 6, 12, 18 }); // level 11
         _starsBubz.Add(new int[] { 7, 14, 21 }); // level 12
         _starsBubz.Add(new int[] { 8, 16, 24 }); // level 13
         _starsBubz.Add(new int[] { 9, 18, 27 }); // level 14
-		// Reads {10, 20, 30}, with the constant in first place.
-		_starsBubz.Add(new int[] { maxInGameBubz, 20, 30 }); // level 15
+        _starsBubz.Add(new int[] { 10, 20, 30 }); // level 15
         _starsBubz.Add(new int[] { 11, 22, 33 }); // level 16
         _starsBubz.Add(new int[] { 12, 24, 36 }); // level 17
         _starsBubz.Add(new int[] { 13, 26, 39 }); // level 18
@@ -68,12 +63,12 @@ public class PZ_PlayFabController : MonoBehaviour
         _starsBubz.Add(new int[] { 3, 6, 9 });
         _starsBubz.Add(new int[] { 4, 8, 12 });
         _starsBubz.Add(new int[] { 4, 8, 12 });
-		_starsBubz.Add(new int[] { 5, maxInGameBubz, 15 });
+        _starsBubz.Add(new int[] { 5, 10, 15 });
         _starsBubz.Add(new int[] { 6, 12, 18 });
         _starsBubz.Add(new int[] { 7, 14, 21 });
         _starsBubz.Add(new int[] { 8, 16, 24 });
         _starsBubz.Add(new int[] { 9, 18, 27 });
-		_starsBubz.Add(new int[] { maxInGameBubz, 20, 30 });
+        _starsBubz.Add(new int[] { 10, 20, 30 });
         _starsBubz.Add(new int[] { 11, 22, 33 });
         _starsBubz.Add(new int[] { 12, 24, 36 });
         _starsBubz.Add(new int[] { 13, 26, 39 });
@@ -92,12 +87,12 @@ public class PZ_PlayFabController : MonoBehaviour
         _starsBubz.Add(new int[] { 3, 6, 9 });
         _starsBubz.Add(new int[] { 4, 8, 12 });
         _starsBubz.Add(new int[] { 4, 8, 12 });
-		_starsBubz.Add(new int[] { 5, maxInGameBubz, 15 });
+        _starsBubz.Add(new int[] { 5, 10, 15 });
         _starsBubz.Add(new int[] { 6, 12, 18 });
         _starsBubz.Add(new int[] { 7, 14, 21 });
         _starsBubz.Add(new int[] { 8, 16, 24 });
         _starsBubz.Add(new int[] { 9, 18, 27 });
-		_starsBubz.Add(new int[] { maxInGameBubz, 20, 30 });
+        _starsBubz.Add(new int[] { 10, 20, 30 });
         _starsBubz.Add(new int[] { 11, 22, 33 });
         _starsBubz.Add(new int[] { 12, 24, 36 });
         _starsBubz.Add(new int[] { 13, 26, 39 });
@@ -132,8 +127,7 @@ public class PZ_PlayFabController : MonoBehaviour
         _starsZeep.Add(new int[] { 3, 6, 9 }); // lvl 18
         _starsZeep.Add(new int[] { 3, 6, 9 }); // lvl 19
         _starsZeep.Add(new int[] { 4, 8, 12 }); // lvl 20
-        // The same constant again supplies 10, giving {5, 10, 15}.
-        _starsZeep.Add(new int[] { 5, maxInGameBubz, 15 }); // lvl 21
+        _starsZeep.Add(new int[] { 5, 10, 15 }); // lvl 21
 
         // Rows 22 to 42 copy levels 1 to 21.
         _starsZeep.Add(new int[] { 1, 2, 3 });
@@ -156,7 +150,7 @@ public class PZ_PlayFabController : MonoBehaviour
         _starsZeep.Add(new int[] { 3, 6, 9 });
         _starsZeep.Add(new int[] { 3, 6, 9 });
         _starsZeep.Add(new int[] { 4, 8, 12 });
-        _starsZeep.Add(new int[] { 5, maxInGameBubz, 15 });
+        _starsZeep.Add(new int[] { 5, 10, 15 });
 
         // Rows 43 to 63 copy levels 1 to 21 once more.
         _starsZeep.Add(new int[] { 1, 2, 3 });
@@ -179,7 +173,7 @@ public class PZ_PlayFabController : MonoBehaviour
         _starsZeep.Add(new int[] { 3, 6, 9 });
         _starsZeep.Add(new int[] { 3, 6, 9 });
         _starsZeep.Add(new int[] { 4, 8, 12 });
-        _starsZeep.Add(new int[] { 5, maxInGameBubz, 15 });
+        _starsZeep.Add(new int[] { 5, 10, 15 });
 
         starsZeep = _starsZeep;
     }
