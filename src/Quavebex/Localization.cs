@@ -56,29 +56,11 @@ namespace Quavebex
                 Debug.LogWarning("Language Sys = " + sysLang);
                 if (Array.IndexOf(LANGUAGES, sysLang) == -1)
                 {
-                    if (string.IsNullOrEmpty(PlayerPrefs.GetString("GeoCode", "")))
-                    {
-                        lang = LANGUAGES[0].ToString();
-                        sysLang = LANGUAGES[0];
-                    }
-                    else
-                    {
-                        lang = LANGUAGES[0].ToString();
-                        sysLang = LANGUAGES[0];
-                    }
+                    lang = LANGUAGES[0].ToString();
                 }
                 else
                 {
-                    var l = sysLang.ToString();
-                    if (string.IsNullOrEmpty(PlayerPrefs.GetString("GeoCode", "")))
-                    {
-                        l = sysLang.ToString();
-                    }
-                    else
-                    {
-                        l = sysLang.ToString();
-                    }
-                    lang = l;
+                    lang = sysLang.ToString();
                 }
                 PlayerPrefs.SetString("lang", lang);
             }
@@ -91,27 +73,13 @@ namespace Quavebex
 
             if (lang == "Arabic")
             {
-                if (string.IsNullOrEmpty(PlayerPrefs.GetString("GeoCode", "")))
+                if (PlayerPrefs.GetString("GeoCode", "") == "EG")
                 {
-                    if (PlayerPrefs.GetString("GeoCode", "") == "EG")
-                    {
-                        lang = ArabicLanguage.Egyptian.ToString();
-                    }
-                    else
-                    {
-                        lang = "English";
-                    }
+                    lang = ArabicLanguage.Egyptian.ToString();
                 }
                 else
                 {
-                    if (PlayerPrefs.GetString("GeoCode", "") == "EG")
-                    {
-                        lang = ArabicLanguage.Egyptian.ToString();
-                    }
-                    else
-                    {
-                        lang = "English";
-                    }
+                    lang = "English";
                 }
             }
 
